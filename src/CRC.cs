@@ -299,6 +299,8 @@ public class CRC
 
     public UInt32 GetStreamCrc(BinaryReader binaryReader)
     {
+        cm_reg = cm_init;
+        ccitt.Reset();
         try
         {
             while (true)
@@ -315,6 +317,8 @@ public class CRC
     public UInt32 GetStreamCrc(Stream stream)
     {
 
+        cm_reg = cm_init;
+        ccitt.Reset();
         while (true)
         {
             int ch = stream.ReadByte();

@@ -119,6 +119,11 @@ class CRC_CCITT
         }
     }
 
+    public void Reset()
+    {
+        _crc = _crcInit;
+    }
+
     public void ProceedOneByte(Byte b)
     {
         _crc = OneByte(_crc, b, 8);

@@ -55,10 +55,15 @@ public class CRCTests
     }
 
     [Fact]
-    public void StreamAndBinaryReaderGiveSameCrc()
+    public void StreamAndBinaryReaderGiveSameCrcOnEachCall()
     {
-        Assert.Equal(0xCBF43926u, new CRC().GetStreamCrc(new MemoryStream(Check)));
-        Assert.Equal(0xCBF43926u, new CRC().GetStreamCrc(new BinaryReader(new MemoryStream(Check))));
+        CRC crc = new CRC();
+        Assert.Equal(0xCBF43926u, crc.GetStreamCrc(new MemoryStream(Check)));
+        Assert.Equal(0xCBF43926u, crc.GetStreamCrc(new BinaryReader(new MemoryStream(Check))));
+        Assert.Equal(0xCBF43926u, crc.GetStreamCrc(new MemoryStream(Check)));
+        crc.Init(CRC.CRCalgorithm.CRC16_ccitt);
+        Assert.Equal(0xE5CCu, crc.GetStreamCrc(new MemoryStream(Check)));
+        Assert.Equal(0xE5CCu, crc.GetStreamCrc(new MemoryStream(Check)));
     }
 
     [Fact]
