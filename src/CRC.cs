@@ -209,7 +209,7 @@ public class CRC
             || UsedAlgorithm == CRCalgorithm.CRC16_ccitt_reversed)
         {
 
-            ccitt.ProceedOneByte((byte)ch);
+            ccitt.ProceedOneByte(ch);
             return;
         }
 
@@ -222,13 +222,13 @@ public class CRC
             b = crcReflect(b, 8);
         }
 
-        cm_reg ^= (UInt32)(b << (cm_width - 8));
+        cm_reg ^= b << (cm_width - 8);
 
         for (i = 0; i < 8; i++)
         { /* do eight times. */
             if (((cm_reg & topBit) != 0))
             {
-                cm_reg = (UInt32)((cm_reg << 1) ^ cm_poly);
+                cm_reg = (cm_reg << 1) ^ cm_poly;
             }
             else
             {
@@ -254,11 +254,11 @@ public class CRC
             {
                 if (cm_refout)
                 {
-                    retval = (UInt32)(cm_xorout ^ crcReflect(cm_reg, cm_width));
+                    retval = cm_xorout ^ crcReflect(cm_reg, cm_width);
                 }
                 else
                 {
-                    retval = (UInt32)(cm_xorout ^ (cm_reg));
+                    retval = cm_xorout ^ cm_reg;
                 }
             }
             return retval;

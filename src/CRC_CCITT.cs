@@ -63,23 +63,23 @@ class CRC_CCITT
         UInt32 ib = b;
         if (_reflectIn)
         {
-            ib = (Byte)Reflect(ib, 8);
+            ib = Reflect(ib, 8);
         }
 
         for (int jj = 0; jj < width; jj++)
         {
-            UInt32 topBitcrc = (UInt32)(startcrc & topBit);
+            UInt32 topBitcrc = startcrc & topBit;
 
-            startcrc = (UInt32)(startcrc << 1);
+            startcrc <<= 1;
 
-            UInt32 bit = (UInt32)(ib & Bitmask(width - 1 - jj)); //if in input is 0 or 1
+            UInt32 bit = ib & Bitmask(width - 1 - jj); //if in input is 0 or 1
             if (bit != 0)
                 bit = 1;
             startcrc |= bit;
 
             if (topBitcrc != 0)
             {
-                startcrc ^= (UInt32)_poly;
+                startcrc ^= _poly;
             }
 
             startcrc &= WideMask(_width);
@@ -93,21 +93,20 @@ class CRC_CCITT
         get
         {
 
-            int steps = _width;
             UInt32 retCrc = _crc;
-            for (int jj = 0; jj < steps / 8; jj++)
+            for (int jj = 0; jj < _width / 8; jj++)
             {
                 retCrc = OneByte(retCrc, 0, 8);
             }
 
-            if (steps % 8 != 0)
+            if (_width % 8 != 0)
             {
-                retCrc = OneByte(retCrc, 0, (int)steps % 8);
+                retCrc = OneByte(retCrc, 0, _width % 8);
             }
 
             if (_reflectOut)
             {
-                retCrc = (UInt32)(_cm_xorout ^ Reflect(retCrc, _width));
+                retCrc = _cm_xorout ^ Reflect(retCrc, _width);
             }
             else
             {
